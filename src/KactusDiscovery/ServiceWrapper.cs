@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens the channel to the application server at net.tcp://valueA:valueB/name of T.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        /// <param name="valueA">Host name of the application server</param>
+        /// <param name="valueB">Port of the application server</param>
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+            KnownTypesSerializerBehavior.Apply(factory.Endpoint);
+            Channel = factory.CreateChannel();
+        }
+    }
+
+    /// <summary>
+    /// Mono's WCF ignores [ServiceKnownType] on synchronous operations, so an object[] inside an
+    /// object parameter or answer fails to serialize. This serializer takes the operation's own
+    /// known types instead; client and server both put it on their endpoint.
+    /// </summary>
+    public class KnownTypesSerializerBehavior : DataContractSerializerOperationBehavior
+    {
+        private OperationDescription operation;
+
+        public KnownTypesSerializerBehavior(OperationDescription operation) : base(operation)
+        {
+            this.operation = operation;
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+        {
+            return new DataContractSerializer(type, name, ns, operation.KnownTypes);
+        }
+
+        /// <summary>
+        /// Puts this behavior in place of each operation's serializer behavior on the endpoint.
+        /// </summary>
+        public static void Apply(ServiceEndpoint endpoint)
+        {
+            foreach (OperationDescription operation in endpoint.Contract.Operations)
+            {
+                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new KnownTypesSerializerBehavior(operation));
+            }
+        }
+    }
+}

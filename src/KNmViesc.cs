@@ -69,6 +69,8 @@ namespace KNmViescBD
             g_valueA = valueA;
             g_valueB = valueB;
             
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             // Discovery
             this.com = new ServiceWrapper<ServiceReference.IKNmViescWCF>(valueA, valueB).Channel;
         }
@@ -79,8 +81,8 @@ namespace KNmViescBD
 
 
         /// <summary>
-        /// Faults become COM errors. A connection failure or timeout reconnects, logs in again and
-        /// retries the call once.
+        /// Faults become COM errors. A connection failure reconnects, logs in again and retries the
+        /// call once. A timeout is not retried, as the server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -115,12 +117,7 @@ namespace KNmViescBD
             }
             catch (System.TimeoutException e)
             {
-                InicializaServer();
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (returnValue == null)
-                    return DBNull.Value;
-                else
-                    return returnValue;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -524,8 +521,8 @@ namespace KNmViescBD
    }
 
    /// <summary>
-   /// Like AS_ApplyUpdates, this reconnects and retries once on a connection failure or timeout.
-   /// The retry re-casts the input and is not itself protected.
+   /// Like AS_ApplyUpdates, this reconnects and retries once on a connection failure, but not on a
+   /// timeout. The retry re-casts the input and is not itself protected.
    /// </summary>
    public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
    {
@@ -553,12 +550,7 @@ namespace KNmViescBD
        }
        catch (System.TimeoutException e)
        {
-          InicializaServer();
-           object[] arrDataIn = (object[])pDataIN;
-           object[] arrDataOut;
-           int n3 = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
-           pDataOUT = arrDataOut;
-           return n3;
+           throw new COMException(e.GetType().FullName + "  " + Message);
        }
        catch (Exception e)
        {

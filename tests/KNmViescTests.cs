@@ -163,7 +163,14 @@ namespace KNmViescBD.Tests
             host = KNmViescService.Host(Port);
             object rows;
             string error;
-            Assert.Equal(0, viesc.EjecutarSQL(new object[] { "SELECT * FROM RECON" }, out rows, out error));
+            int errorCount;
+            // Mono reports the lost connection as a timeout; a write that timed out may have been
+            // applied, so it is not sent again.
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => viesc.EjecutarSQL(new object[] { "INSERT INTO RECON VALUES (1)" }, out rows, out error)).Message);
+            viesc = Login();
+            host.Close();
+            host = KNmViescService.Host(Port);
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => viesc.AS_ApplyUpdates("RECON", new object[] { new object[] { 2 } }, 0, out errorCount, ref ownerData)).Message);
         }
 
         [Fact]

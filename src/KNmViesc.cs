@@ -37,8 +37,8 @@ namespace KNmViescBD
         /// </summary>
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
        
 
@@ -54,7 +54,7 @@ namespace KNmViescBD
         private void InicializaServer()
         {
             // This replaces the channel field. Calls made after this point use the new channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -66,8 +66,8 @@ namespace KNmViescBD
         /// <param name="valueB"></param>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();

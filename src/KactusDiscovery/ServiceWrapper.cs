@@ -7,18 +7,18 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the channel to the application server at net.tcp://valueA:valueB/name of T.
+    /// Opens the channel to the application server at net.tcp://host:port/name of T.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        /// <param name="valueA">Host name of the application server</param>
-        /// <param name="valueB">Port of the application server</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="host">Host name of the application server</param>
+        /// <param name="port">Port of the application server</param>
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             KnownTypesSerializerBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }

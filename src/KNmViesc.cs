@@ -475,8 +475,7 @@ namespace KNmViescBD
        {
            object[] arrDataIn = (object[])pDataIN;
 
-           int n2 = com.GenerarRMT(arrDataIn);
-           return n2;
+           return com.GenerarRMT(arrDataIn);
        }
        catch (System.ServiceModel.FaultException e)
        {
@@ -530,9 +529,9 @@ namespace KNmViescBD
        {
            object[] arrDataIn = (object[])pDataIN;
            object[] arrDataOut;
-           int n3 = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+           int ret = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
            pDataOUT = arrDataOut;
-           return n3;
+           return ret;
        }
        catch (System.ServiceModel.FaultException e)
        {
@@ -543,9 +542,9 @@ namespace KNmViescBD
            InicializaServer();
            object[] arrDataIn = (object[])pDataIN;
            object[] arrDataOut;
-           int n3 = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+           int ret = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
            pDataOUT = arrDataOut;
-           return n3;
+           return ret;
 
        }
        catch (System.TimeoutException e)

@@ -30,11 +30,11 @@ namespace KNmViescBD
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         //variables de provision
-        object g_data_in;
         /// <summary>
         /// The last login input and the connection arguments are kept so InicializaServer can
         /// rebuild the channel and log in again without the caller.
         /// </summary>
+        object g_data_in;
         object g_data_out;
         string g_Txterror;
         string g_host;
